@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Scales the object up by 1.3 on mouse hover and restores the scale captured in Start on exit.
+/// </summary>
+public class data_mouseenter : MonoBehaviour {
+	private Vector3 oldVet;
+
+	// Use this for initialization
+	void Start () {
+		oldVet = transform.localScale;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	void OnMouseEnter() {
+		transform.localScale = new Vector3 ( oldVet.x * 1.3f , oldVet.y * 1.3f , oldVet.z * 1.3f );
+	}
+
+	void OnMouseExit() {
+		transform.localScale = new Vector3 ( oldVet.x, oldVet.y, oldVet.z );
+	}
+}
