@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ChartAndGraph;
 using System.Globalization;
-using JT;
 using System.Security.Cryptography.X509Certificates;
 using SimpleJSON;
 using System.Web;
