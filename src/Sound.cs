@@ -134,9 +134,64 @@ public class Sound
         }
     }
 
+    /// <summary>
+    /// Fetches the voice of each word of the round and of its sentences into the cache under
+    /// persistentDataPath, skipping what is already cached; unless isPreload, the cached files are
+    /// then loaded as the words' and sentences' clips. A failed download is logged and skipped.
+    /// </summary>
     public static System.Collections.IEnumerator DownNetAudio(bool isPreload)
     {
-        yield break;
+        WordIdQueue.Clear();
+        WordIdQueue.AddRange(AppData.StudyWordList);
+        while (WordIdQueue.Count > 0)
+        {
+            AppData.WordInfo word = AppData.GetWordById(WordIdQueue[0]);
+            WordIdQueue.RemoveAt(0);
+            if (word == null)
+            {
+                continue;
+            }
+
+            // -1 is the word itself, 0 and up its sentences.
+            for (int i = -1; i < word.SenList.Count; i++)
+            {
+                string path = (i == -1) ? GetWordPath(word.Word) : GetSenPath(word.SenList[i].SenId);
+                if (path == string.Empty)
+                {
+                    continue;
+                }
+                // The cache drops the leading "mp3/" of the server path.
+                string localPath = Application.persistentDataPath + "/" + path.Substring(4) + ".mp3";
+                file = new FileInfo(localPath);
+                if (!file.Exists)
+                {
+                    WWW www = new WWW(Global.VoiceServer + path + ".mp3");
+                    yield return www;
+                    if (!string.IsNullOrEmpty(www.error))
+                    {
+                        Global.Warn("DownNetAudio " + path + ": " + www.error);
+                        continue;
+                    }
+                    File.WriteAllBytes(localPath, www.bytes);
+                }
+
+                if (!isPreload)
+                {
+                    WWW local = new WWW("file://" + localPath);
+                    yield return local;
+                    AudioClip clip = local.GetAudioClip(false, false, AudioType.MPEG);
+                    if (i == -1)
+                    {
+                        word.WordAudio = clip;
+                    }
+                    else
+                    {
+                        word.SenList[i].SenAudio = clip;
+                    }
+                }
+            }
+        }
+        IsDownComplete = true;
     }
     /// <summary>
     /// Looks up the word's id case-insensitively; returns empty for an unknown word or on any
