@@ -364,18 +364,20 @@ public class book:MonoBehaviour
         Global.Log("LoadAndQuit:" + url);
         WWW www = AppData.POST(url, postJson);
 
-        // If the request fails at once, the coroutine stops with the waiting panel still shown and
-        // the scene unchanged.
+        // If the request fails at once, the failure dialog is shown; its button closes it and the
+        // waiting panel, and the scene stays unchanged.
         if (!string.IsNullOrEmpty(www.error)) {
+            modalPanel.ChoiceOne("加载数据失败，请检查网络后重试", "确定", ModalFailCloseFunction);
             yield break;
         }
         yield return www;
         Global.Log("LoadAndQuit Return:" + www.text);
         Global.User.CurrentLesson = null;
-        // A return of -1 from LoadBookRecord leaves the user on this screen; any other value goes
-        // on to sort the lessons and enter the main scene.
+        // A return of -1 from LoadBookRecord shows the same failure dialog on this screen; any
+        // other value goes on to sort the lessons and enter the main scene.
         int ret = Global.LoadBookRecord(www.text);
         if (ret == -1) {
+            modalPanel.ChoiceOne("加载数据失败，请检查网络后重试", "确定", ModalFailCloseFunction);
             yield break;
         }
         // Sorting comes before SetLessonAbleStudy, which marks the lessons that can be studied.
