@@ -90,6 +90,24 @@ public class Init : MonoBehaviour
             {
                 Global.DebugMode = 1;
             }
+
+            // SERVER=, VOICESERVER= and SCORESERVER= lines replace the built-in server addresses.
+            foreach (string line in key.Split('\n'))
+            {
+                string value = line.Substring(line.IndexOf('=') + 1).Trim();
+                if (line.StartsWith("SERVER="))
+                {
+                    Global.Server = value;
+                }
+                else if (line.StartsWith("VOICESERVER="))
+                {
+                    Global.VoiceServer = value;
+                }
+                else if (line.StartsWith("SCORESERVER="))
+                {
+                    Global.ScoreServer = value;
+                }
+            }
         }
         #endregion
 
