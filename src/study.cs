@@ -3278,11 +3278,11 @@ public class study : MonoBehaviour
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
+            SelectMemId = tmpMem.Id;
         }
         ClickMemButton(4);
         SetMemByType(4);
         UserClickMemType = 4;
-        SelectMemId = tmpMem.Id;
     }
 
     void OnMemCClick()
@@ -3300,11 +3300,11 @@ public class study : MonoBehaviour
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
+            SelectMemId = tmpMem.Id;
         }
         ClickMemButton(2);
         SetMemByType(2);
         UserClickMemType = 2;
-        SelectMemId = tmpMem.Id;
     }
 
     void OnMemHClick()
@@ -3322,11 +3322,11 @@ public class study : MonoBehaviour
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
+            SelectMemId = tmpMem.Id;
         }
         ClickMemButton(1);
         SetMemByType(1);
         UserClickMemType = 1;
-        SelectMemId = tmpMem.Id;
     }
 
     void OnMemMClick()
@@ -3344,11 +3344,11 @@ public class study : MonoBehaviour
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
+            SelectMemId = tmpMem.Id;
         }
         ClickMemButton(3);
         SetMemByType(3);
         UserClickMemType = 3;
-        SelectMemId = tmpMem.Id;
     }
 
     int ShowMemWin;
