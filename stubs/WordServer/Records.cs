@@ -165,7 +165,7 @@ namespace WordServer
             }
             LessonRecord end = FindRecord(user, book, 0);
             if (end == null) {
-                end = new LessonRecord { BookId = book, LessonId = 0, BoxId = 2, StudyLoop = 0, BookName = lexicon.Books[book].BookName };
+                end = new LessonRecord { BookId = book, LessonId = 0, BoxId = 2, StudyLoop = 0, BookName = lexicon.Books[book].BookName, LessonName = lexicon.Books[book].BookName + "难点单词汇总" };
                 user.Records.Add(end);
             }
             List<int[]> entries = end.StatusEntries();
