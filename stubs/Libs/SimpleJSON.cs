@@ -1,6 +1,5 @@
 // Stands in for the SimpleJSON library: parsing JSON replies into nodes and building JSON objects of strings.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -10,7 +9,7 @@ namespace SimpleJSON
     public enum JSONNodeType { None, Object, Array, String, Number, Bool, Null }
 
     // One JSON value. Looking up a missing key or index gives an empty node, never null.
-    public class JSONNode : IEnumerable<JSONNode>
+    public class JSONNode
     {
         private readonly JSONNodeType type;
         private readonly string value = string.Empty;
@@ -50,10 +49,6 @@ namespace SimpleJSON
             items.Add(child);
         }
 
-        public JSONNodeType Tag { get { return type; } }
-
-        public bool IsNull { get { return type == JSONNodeType.None || type == JSONNodeType.Null; } }
-
         public JSONNode this[string key]
         {
             get {
@@ -78,10 +73,6 @@ namespace SimpleJSON
         }
 
         public int Count { get { return items == null ? 0 : items.Count; } }
-
-        public IEnumerable<string> Keys { get { return keys ?? new List<string>(); } }
-
-        public bool HasKey(string key) { return keys != null && keys.Contains(key); }
 
         // Text of a string, number or bool; empty for null, missing, objects and arrays.
         public string Value { get { return value; } }
@@ -123,13 +114,6 @@ namespace SimpleJSON
                 return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) && d != 0.0;
             }
         }
-
-        public IEnumerator<JSONNode> GetEnumerator()
-        {
-            return (items ?? new List<JSONNode>()).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         // JSON text of the node (a missing node gives "").
         public override string ToString()

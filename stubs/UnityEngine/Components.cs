@@ -59,11 +59,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabled && gameObject.activeInHierarchy; }
-        }
     }
 
     /// <summary>Keeps the parent and the children; positions are local, world position adds the parents' (no rotation or scale).</summary>

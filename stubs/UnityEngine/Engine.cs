@@ -77,11 +77,6 @@ namespace UnityEngine
         {
             get { return (float)Host.clock; }
         }
-
-        public static float deltaTime
-        {
-            get { return Host.DeltaTime; }
-        }
     }
 
     public static class Random
@@ -117,11 +112,6 @@ namespace UnityEngine
             get { return Host.KeysHeld.Count > 0 || Array.IndexOf(Host.MouseHeld, true) >= 0; }
         }
 
-        public static bool anyKeyDown
-        {
-            get { return Host.KeysDown.Count > 0 || Array.IndexOf(Host.MouseDown, true) >= 0; }
-        }
-
         public static string inputString
         {
             get { return Host.InputString; }
@@ -135,11 +125,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button)
         {
             return Host.MouseHeld[button];
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return Host.MouseDown[button];
         }
     }
 

@@ -26,9 +26,6 @@ namespace UnityEngine
             get { return (float)clock; }
         }
 
-        public static float DeltaTime { get; private set; }
-        public static int FrameCount { get; private set; }
-
         /// <summary>Set by Application.LoadLevel and SceneManager.LoadScene; the host loads it after the frame and clears it.</summary>
         public static string PendingScene;
 
@@ -52,7 +49,6 @@ namespace UnityEngine
         public static string InputString = string.Empty;
         public static Vector3 MousePosition;
         public static readonly bool[] MouseHeld = new bool[3];
-        public static readonly bool[] MouseDown = new bool[3];
 
         /// <summary>The scene's root objects.</summary>
         public static IReadOnlyList<GameObject> Roots
@@ -108,7 +104,6 @@ namespace UnityEngine
 
         public static void PressMouse(int button)
         {
-            MouseDown[button] = true;
             MouseHeld[button] = true;
         }
 
@@ -124,8 +119,6 @@ namespace UnityEngine
         public static void Frame(float dt = FixedStep)
         {
             clock += dt;
-            DeltaTime = dt;
-            FrameCount++;
             foreach (MonoBehaviour mb in Behaviours())
             {
                 if (mb.started || !mb.awoken)
@@ -150,7 +143,6 @@ namespace UnityEngine
             StepCoroutines(false);
             KeysDown.Clear();
             InputString = string.Empty;
-            Array.Clear(MouseDown, 0, MouseDown.Length);
         }
 
         static void StepCoroutines(bool fixedPhase)

@@ -86,11 +86,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return FindObjectOfType(typeof(T)) as T;
-        }
-
         /// <summary>Clones a GameObject (components and children) or a component's GameObject; the clone is a root of the scene.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
