@@ -705,7 +705,7 @@ public class Global
 		
 		// 更新 AppData.LessonList，防止重复
 		foreach (SimpleJSON.JSONNode node2 in lessonListLoop) {
-			AppData.LessonInfo lessonInfo = AppData.GetLessonById(node2["lesson_id"].AsInt, 0);
+			AppData.LessonInfo lessonInfo = AppData.GetLessonById(node2["lesson_id"].AsInt, node2["book_id"].AsInt);
 			lessonInfo.BoxId = node2["box_id"].AsInt;
 			lessonInfo.StudyTime = System.DateTime.Parse(node2["study_time"].Value);
 			lessonInfo.StudyLoop = node2["study_loop"].AsInt;
@@ -828,7 +828,7 @@ public class Global
 			if (node2["complete_word"].Value != "all" && node2["complete_word"].Value != string.Empty) {
 				Global.Log("RecordLesson - book_id:" + lessonInfo.BookId + " lesson_id:" + lessonInfo.LessonId
 				           + " box_id:" + lessonInfo.BoxId + "study_loop:" + lessonInfo.StudyLoop);
-				Global.User.RecordLesson = AppData.GetLessonById(lessonInfo.LessonId, 0);
+				Global.User.RecordLesson = AppData.GetLessonById(lessonInfo.LessonId, lessonInfo.BookId);
 			}
 		}
 

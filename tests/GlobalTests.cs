@@ -23,7 +23,7 @@ public class GlobalTests
 			Assert.Equal(new[] { -1, -1, 0 }, new[] { refused, " ", "{\"error\":0,\"lesson_list\":[]}" }.Select(Global.LoadBookRecord));
 
 			Global.User.RecordLesson = Global.User.CurrentLesson;
-			Assert.Equal(0, Global.LoadBookRecord("{\"error\":0,\"lesson_list\":[" + string.Join(",", Rec(0, 2, "none", "1205,0,2,0;"),
+			Assert.Equal(0, Global.LoadBookRecord("{\"error\":0,\"lesson_list\":[" + string.Join(",", Rec(0, 2, "none", "1205,0,2,0;"), Rec(0, 5, "all").Replace("30001", "30002"),
 				Rec(1, 3, "1201,", "1201,2,1,5;"), Rec(1, 4, "1201,1202,", "1201,3,1,6;", "1203,", "1204,"), Rec(1, 2, "1203,"), Rec(2, 4, "all")) + "]}"));
 			AppData.LessonInfo l1 = AppData.GetLessonById(1, 0), l0 = AppData.GetLessonById(0, 0);
 			Assert.Same(l1, Global.User.RecordLesson);
@@ -35,7 +35,9 @@ public class GlobalTests
 			Assert.Empty(AppData.GetLessonById(2, 0).CompleteWordList);
 			Assert.Equal("免费体验词汇难点单词汇总", l0.LessonName);
 			Assert.Equal(new[] { 1205 }, l0.WordList.Select(x => x.WordId));
-			Assert.Equal(3, AppData.LessonInBox.Count);
+			// Each book's review lesson takes its own record.
+			Assert.Equal((2, 5), (l0.BoxId, AppData.GetLessonById(0, 30002).BoxId));
+			Assert.Equal(4, AppData.LessonInBox.Count);
 		}
 	}
 
