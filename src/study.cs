@@ -3524,7 +3524,10 @@ public class study : MonoBehaviour
         pMemShowU.SetActive(false);
         UserClickMemType = 5;
         AppData.Mnemonic tmpMem = AppData.FindMemPostByCurrentUser();
-        SelectMemId = tmpMem.Id;
+        if (tmpMem != null)
+        {
+            SelectMemId = tmpMem.Id;
+        }
     }
 
     /// <summary>

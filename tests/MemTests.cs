@@ -63,6 +63,9 @@ public class MemTests
 			// teacher has no type-1 aid.
 			w.Run("click bMemH");
 			Assert.Equal("暂无:", World.Text("tMemTitle"));
+			// Using an own aid that was never posted shows none.
+			w.Run("click bMemU", "set iMemU 老师", "click bUUse");
+			Assert.Equal("暂无", World.Text("tMemTip"));
 			Assert.Empty(Host.Exceptions);
 		}
 	}
