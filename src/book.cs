@@ -363,14 +363,14 @@ public class book:MonoBehaviour
         postJson.Add("client_type", Global.ClinetType.ToString());
         Global.Log("LoadAndQuit:" + url);
         WWW www = AppData.POST(url, postJson);
+        yield return www;
 
-        // If the request fails at once, the failure dialog is shown; its button closes it and the
+        // If the request fails, the failure dialog is shown; its button closes it and the
         // waiting panel, and the scene stays unchanged.
         if (!string.IsNullOrEmpty(www.error)) {
             modalPanel.ChoiceOne("加载数据失败，请检查网络后重试", "确定", ModalFailCloseFunction);
             yield break;
         }
-        yield return www;
         Global.Log("LoadAndQuit Return:" + www.text);
         Global.User.CurrentLesson = null;
         // A return of -1 from LoadBookRecord shows the same failure dialog on this screen; any

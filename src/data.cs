@@ -57,16 +57,17 @@ public class data : MonoBehaviour
             // Today's totals are saved before they are read, so the "get" below includes the
             // newest local progress.
             WWW www = Global.SaveUserTotalStatistic();
+            yield return www;
             //保存学习进度
+            // A failed save is only logged; the report still loads whatever the server has.
             if (!string.IsNullOrEmpty(www.error)) {
                 Global.Log(www.error);
             }
-            yield return www;
-            // A failed save is only logged; the report still loads whatever the server has.
-            JSONNode SaveJson = JSON.Parse(www.text.Trim());
-            int error = SaveJson["error"].AsInt;
-            if (error != 0) {
-                Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
+            else {
+                JSONNode SaveJson = JSON.Parse(www.text.Trim());
+                if (SaveJson["error"].AsInt != 0) {
+                    Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
+                }
             }
             #endregion
 
@@ -79,14 +80,13 @@ public class data : MonoBehaviour
             string url = Global.Server + "data.php";
             Global.Log("Load Today UserData:" + url);
             www = AppData.POST(url, postJson);
+            yield return www;
 
             if (!string.IsNullOrEmpty(www.error)) {
                 modalWaitting.ClosePanel();
                 yield break;
             }
 
-
-            yield return www;
 
             Global.Log("Load Today UserData return : " + www.text.Trim());
             // An empty or error reply closes the waiting panel and leaves the texts as set in the
@@ -97,7 +97,7 @@ public class data : MonoBehaviour
             }
             JSONNode DataJson = JSON.Parse(www.text.Trim());
 
-            error = DataJson["error"].AsInt;
+            int error = DataJson["error"].AsInt;
             if (error != 0) {
                 modalWaitting.ClosePanel();
                 yield break;

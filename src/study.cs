@@ -1006,33 +1006,37 @@ public class study : MonoBehaviour
         // save data
         Global.Log("SaveLesson: " + isComplete);
         WWW www = Global.SaveUserDayStatistic(1);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
-        yield return www;
-
-        Global.Log("SaveUserDayStatistic return - " + www.text);
-
-        SimpleJSON.JSONNode SaveJson = SimpleJSON.JSON.Parse(www.text.Trim());
-        int error = SaveJson["error"].AsInt;
-        if (error != 0)
+        else
         {
-            Global.Log("SaveUserDayStatistic error - " + www.text.Trim());
+            Global.Log("SaveUserDayStatistic return - " + www.text);
+
+            SimpleJSON.JSONNode SaveJson = SimpleJSON.JSON.Parse(www.text.Trim());
+            int error = SaveJson["error"].AsInt;
+            if (error != 0)
+            {
+                Global.Log("SaveUserDayStatistic error - " + www.text.Trim());
+            }
         }
 
         www = Global.SaveUserTotalStatistic();
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
-        yield return www;
-
-        SaveJson = SimpleJSON.JSON.Parse(www.text.Trim());
-        error = SaveJson["error"].AsInt;
-        if (error != 0)
+        else
         {
-            Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
+            SimpleJSON.JSONNode SaveJson = SimpleJSON.JSON.Parse(www.text.Trim());
+            int error = SaveJson["error"].AsInt;
+            if (error != 0)
+            {
+                Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
+            }
         }
 
         if (isComplete == 1)
@@ -1048,17 +1052,17 @@ public class study : MonoBehaviour
             www = Global.SaveLessonRecord(0);
         }
 
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
-        yield return www;
 
         Global.Log("SaveLessonRecord return - " + www.text);
-        if (www.text.Trim() != string.Empty && www.text != null)
+        if (string.IsNullOrEmpty(www.error) && www.text.Trim() != string.Empty && www.text != null)
         {
             SimpleJSON.JSONNode SaveLessonJson = SimpleJSON.JSON.Parse(www.text.Trim());
-            error = SaveLessonJson["error"].AsInt;
+            int error = SaveLessonJson["error"].AsInt;
         }
 
         AppData.LessonInBox.Clear();
@@ -1081,7 +1085,7 @@ public class study : MonoBehaviour
 
         Global.Log("LoadBookRecord return" + www.text.Trim());
 
-        int ret = Global.LoadBookRecord(www.text);
+        int ret = string.IsNullOrEmpty(www.error) ? Global.LoadBookRecord(www.text) : -1;
 
         AppData.SortLessonInBox();
         AppData.SetLessonAbleStudy();
@@ -1129,7 +1133,7 @@ public class study : MonoBehaviour
 
                 Global.Log("EndBook return" + www.text.Trim());
 
-                ret = Global.EndBook(www.text);
+                ret = string.IsNullOrEmpty(www.error) ? Global.EndBook(www.text) : -1;
 
                 pEnd.SetActive(false);
                 modalWaitting.ClosePanel();
@@ -3585,6 +3589,7 @@ public class study : MonoBehaviour
 
             Global.Log("PostMem :" + url);
             WWW www = AppData.POST(url, jsonStr);
+            yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
                 ShowMemWin = 0;
@@ -3592,7 +3597,6 @@ public class study : MonoBehaviour
                 yield break;
             }
 
-            yield return www;
             Global.Log("PostMem return: " + www.text.Trim());
             if (www.text.Trim() != string.Empty && www.text != null)
             {

@@ -61,6 +61,17 @@ public class ReportTests
 		}
 	}
 
+	[Fact]
+	public void AServerThatAnswersNotFoundClosesTheWaitingPanel()
+	{
+		using (World w = new World()) {
+			Global.Server = "http://127.0.0.1:" + w.Port + "/none?";
+			w.Run("scene data", "wait 0.1");
+			Assert.False(ModalWaitting.Instance().modalPanelObject.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+
 	[Theory]
 	[InlineData(true, "9 6 2 1 占比67% 占比50%", "33,67", "50,50")]
 	[InlineData(false, "0 0 0 0 占比0% 占比0%", "100", "100")]

@@ -137,6 +137,22 @@ public class StudyTests
 	}
 
 	[Fact]
+	public void ARoundEndsWithItsSummaryWhenTheServerAnswersNotFound()
+	{
+		using (World w = new World()) {
+			Lesson(2, 2, 0, 1206, 1207, 1208);
+			w.Run("study 2");
+			Until(w, "pShow");
+			Global.Server = "http://127.0.0.1:" + w.Port + "/none?";
+			w.Run("key LeftArrow", "key LeftArrow");
+			Until(w, "pEnd");
+			Assert.True(World.Shown("bContinue"));
+			Assert.False(World.Obj("ModalWaitting").GetComponent<ModalWaitting>().modalPanelObject.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void AWrongWordComesBackAfterTheOthersAndTheRoundEndsWithAllComplete()
 	{
 		using (World w = new World()) {
