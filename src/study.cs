@@ -2063,9 +2063,10 @@ public class study : MonoBehaviour
             }
             else if (StudyState == STATE_SHOW)
             {
-                // With a microphone, the show-state countdown is the recording limit, so reaching
-                // zero submits the recording for scoring.
-                if (UseMic)
+                // With a microphone and the word's clip, the show-state countdown is the recording
+                // limit, so reaching zero submits the recording for scoring. Without the clip it is
+                // the yes/no countdown that AfterAudio started.
+                if (UseMic && WordSource.clip != null)
                 {
                     OnRecStopClick();
                 }
