@@ -123,7 +123,7 @@ public class Global
 	public static int DebugDayNum = 0;
 	public static UnityEngine.Texture2D Welcome = null;
 	public static string WebServer = "http://www.wordapp.example/api/";
-	public static string Server = "http://203.0.113.10/api/word/";
+	public static string Server = "https://203.0.113.10/api/word/";
 	public static string DataServer = "http://www.wordapp.example/api/word/";
 	public static string VoiceServer = "http://voice.wordapp.example/";
 	public static string ScoreServer = "http://203.0.113.10/api/tencent/wordscore.php";
