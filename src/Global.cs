@@ -655,7 +655,8 @@ public class Global
 						exist = 1;
 						break;
 					}
-					else if (lessonLoop["box_id"].AsInt > node["lesson_list"][loop]["box_id"].AsInt) {
+					else if (lessonLoop["study_loop"].AsInt == node["lesson_list"][loop]["study_loop"].AsInt
+					         && lessonLoop["box_id"].AsInt > node["lesson_list"][loop]["box_id"].AsInt) {
 						exist = 1;
 						break;
 					}

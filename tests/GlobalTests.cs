@@ -24,7 +24,8 @@ public class GlobalTests
 
 			Global.User.RecordLesson = Global.User.CurrentLesson;
 			Assert.Equal(0, Global.LoadBookRecord("{\"error\":0,\"lesson_list\":[" + string.Join(",", Rec(0, 2, "none", "1205,0,2,0;"), Rec(0, 5, "all").Replace("30001", "30002"),
-				Rec(1, 3, "1201,", "1201,2,1,5;"), Rec(1, 4, "1201,1202,", "1201,3,1,6;", "1203,", "1204,"), Rec(1, 2, "1203,"), Rec(2, 4, "all")) + "]}"));
+				Rec(1, 3, "1201,", "1201,2,1,5;"), Rec(1, 4, "1201,1202,", "1201,3,1,6;", "1203,", "1204,"), Rec(1, 2, "1203,"), Rec(2, 4, "all"),
+				Rec(2, 3, "all").Replace("\"study_loop\":0", "\"study_loop\":1")) + "]}"));
 			AppData.LessonInfo l1 = AppData.GetLessonById(1, 0), l0 = AppData.GetLessonById(0, 0);
 			Assert.Same(l1, Global.User.RecordLesson);
 			Assert.Equal((4, 7), (l1.BoxId, l1.LessonTimer));
@@ -33,6 +34,8 @@ public class GlobalTests
 			AppData.LessonInfo.TinyWordInfo t = l1.WordList.Single(x => x.WordId == 1201);
 			Assert.Equal((3, 1, 6, 6), (t.RightTimes, t.WrongTimes, t.MemId, AppData.GetWordById(1201).UseMemId));
 			Assert.Empty(AppData.GetLessonById(2, 0).CompleteWordList);
+			// A later loop's record replaces the earlier loop's, whatever their boxes.
+			Assert.Equal((3, 1), (AppData.GetLessonById(2, 0).BoxId, AppData.GetLessonById(2, 0).StudyLoop));
 			Assert.Equal("免费体验词汇难点单词汇总", l0.LessonName);
 			Assert.Equal(new[] { 1205 }, l0.WordList.Select(x => x.WordId));
 			// Each book's review lesson takes its own record.
