@@ -2442,6 +2442,7 @@ public class study : MonoBehaviour
         {
             fillInMode = 1;
             tExplain.text = String.Empty;
+            tIpa.text = String.Empty;
             tWord.text = String.Empty;
             tSpell.text = "请正确补全句子里的空白.";
             tSpell.gameObject.SetActive(true);

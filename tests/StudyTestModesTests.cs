@@ -101,6 +101,11 @@ public class StudyTestModesTests
 			Assert.True(World.Obj("WordSource").GetComponent<AudioSource>().isPlaying);
 			w.Run("type ight");
 			Passed("拼写正确");
+			w.Run("key Return");
+
+			// A sentence shows no phonetics, not even the previous word's.
+			StudyTests.Until(w, "pSpell");
+			Assert.Equal(("Can you ____ _____ my dog?", ""), (World.Text("tWord"), World.Text("tIpa")));
 			Assert.Empty(Host.Exceptions);
 		}
 		Assert.Equal(0, StudyTests.Call("CheckSenBracket", "I [like] [it]"));
