@@ -618,6 +618,8 @@ public class Global
 			}
 		}
 
+		// The new review lesson takes the place of the book's earlier one.
+		AppData.LessonList.Remove(AppData.GetLessonById(lessonInfo.LessonId, lessonInfo.BookId));
 		AppData.LessonList.Add(lessonInfo);
 
 

@@ -61,6 +61,12 @@ public class GlobalTests
 			AppData.LessonInfo review = AppData.GetLessonById(0, 0);
 			Assert.Equal(Global.WHITEBOX, review.BoxId);
 			Assert.Equal(new[] { 1202 }, review.WordList.Select(x => x.WordId));
+
+			Global.User.CurrentLesson = AppData.GetLessonById(2, 0);
+			Global.User.CurrentLesson.WordList[0].WrongTimes = 1;
+			Global.SaveLessonRecord(1);
+			Global.EndBook(AppData.POST(Global.Server + "userstudy.php", end).text);
+			Assert.Equal(new[] { 1202, 1206 }, AppData.GetLessonById(0, 0).WordList.Select(x => x.WordId).OrderBy(x => x));
 		}
 	}
 
