@@ -1466,13 +1466,17 @@ public class study : MonoBehaviour
 
     /// <summary>
     /// Waits for the word audio to finish, with 0.3 s of margin, before offering recording or the
-    /// 5-second yes/no countdown.
+    /// 5-second yes/no countdown. A word already answered by key meanwhile is not offered again.
     /// </summary>
     IEnumerator AfterAudio(AudioClip clip)
     {
         float time = Sound.Length(clip) + 0.3f;
 
         yield return new WaitForSeconds(time);
+        if (StudyState != STATE_SHOW)
+        {
+            yield break;
+        }
         // The recording limit is the clip length plus 3 seconds. For example, a 1.2 s clip gives
         // 1.5, which Math.Round rounds to 2, plus 3 makes 5 seconds. Math.Round rounds halves to
         // even, so 2.5 would become 2.

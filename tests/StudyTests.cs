@@ -137,6 +137,18 @@ public class StudyTests
 	}
 
 	[Fact]
+	public void AnAnswerGivenWhileTheWordPlaysIsNotAskedAgain()
+	{
+		using (World w = new World()) {
+			w.Run("study 1", "wait 1.2", "key RightArrow");
+			Assert.True(World.Shown("pPass"));
+			w.Run("wait 2");
+			Assert.False(World.Shown("pShow"));
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void ARoundEndsWithItsSummaryWhenTheServerAnswersNotFound()
 	{
 		using (World w = new World()) {
