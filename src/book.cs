@@ -84,11 +84,13 @@ public class book:MonoBehaviour
         for (int i = 0; i < tmpBookList.Count; i++) {
             AddItem(i, "item" + i.ToString(), tmpBookList[i].BookName);
         }
-        // With an empty list tmpBookId keeps its previous value, which may belong to another
-        // lexicon.
+        // With an empty list no book is chosen (0), so no book of another lexicon goes with it.
         if (tmpBookList.Count > 0) {
             AppData.BookInfo defaultbook = tmpBookList[0];
             tmpBookId = defaultbook.BookId;
+        }
+        else {
+            tmpBookId = 0;
         }
         Global.Log("lexicon: " + tmpLexiconId + "  bookId:" + tmpBookId);
     }
@@ -336,27 +338,18 @@ public class book:MonoBehaviour
     }
 
     /// <summary>
-    /// The chosen lexicon and book are written to Global.User before the request, and the "book"
-    /// field reads them back from there.
+    /// The chosen lexicon and book are written to Global.User only once the chosen book's record
+    /// has loaded, so a failed load leaves the current ones as they were.
     /// </summary>
     IEnumerator LoadAndQuit()
     {
-        #region 将修改后参数保存到全局参数
-        Global.User.CurrentLexiconId = tmpLexiconId;
-        Global.User.CurrentBookId = tmpBookId;
-        // The lesson box is emptied so LoadBookRecord can fill it with the new book's lessons.
-        AppData.LessonInBox.Clear();
-        #endregion
-
-
-
         #region 联网操作
         string url = Global.Server + "userstudy.php";
         SimpleJSON.JSONStr postJson = new SimpleJSON.JSONStr();
         postJson.Add("act", "load");
         postJson.Add("id", Global.User.UserId.ToString());
         postJson.Add("pwd", Global.User.PassWord);
-        postJson.Add("book", Global.User.CurrentBookId.ToString());
+        postJson.Add("book", tmpBookId.ToString());
         postJson.Add("major_ver", Global.MajorVer.ToString());
         postJson.Add("minor_ver", Global.MinorVer.ToString());
         postJson.Add("revision_ver", Global.RevisionVer.ToString());
@@ -372,14 +365,22 @@ public class book:MonoBehaviour
             yield break;
         }
         Global.Log("LoadAndQuit Return:" + www.text);
-        Global.User.CurrentLesson = null;
-        // A return of -1 from LoadBookRecord shows the same failure dialog on this screen; any
-        // other value goes on to sort the lessons and enter the main scene.
+        // The lesson box is emptied so LoadBookRecord can fill it with the new book's lessons.
+        List<AppData.TinyLessonInfo> oldLessonInBox = new List<AppData.TinyLessonInfo>(AppData.LessonInBox);
+        AppData.LessonInBox.Clear();
+        // A return of -1 from LoadBookRecord puts the old lesson box back and shows the same failure
+        // dialog on this screen; any other value goes on to sort the lessons and enter the main scene.
         int ret = Global.LoadBookRecord(www.text);
         if (ret == -1) {
+            AppData.LessonInBox.AddRange(oldLessonInBox);
             modalPanel.ChoiceOne("加载数据失败，请检查网络后重试", "确定", ModalFailCloseFunction);
             yield break;
         }
+        #region 将修改后参数保存到全局参数
+        Global.User.CurrentLexiconId = tmpLexiconId;
+        Global.User.CurrentBookId = tmpBookId;
+        Global.User.CurrentLesson = null;
+        #endregion
         // Sorting comes before SetLessonAbleStudy, which marks the lessons that can be studied.
         AppData.SortLessonInBox();
         AppData.SetLessonAbleStudy();
