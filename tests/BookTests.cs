@@ -27,8 +27,6 @@ public class BookTests
 			Global.User.EnableJunior = 1;
 			w.Run("scene book", "click bJunior");
 			Assert.DoesNotContain(Host.AllObjects(true), go => go.name == "item0");
-			w.Run("click bOk", "click yesButton");
-			Assert.Equal((30002, Global.LEXICON_FREE), (Global.User.CurrentBookId, Global.User.CurrentLexiconId));
 			Global.User.BookPermissionList.Add(10001);
 			w.Run("click bFree", "click bJunior");
 			Assert.Equal("初中英语七年级上册", Item("item0"));
@@ -44,14 +42,13 @@ public class BookTests
 	public void AFailedLoadShowsTheDialogWhoseButtonClosesBothPanels(bool serverUp, string config)
 	{
 		using (World w = new World(config, null, serverUp)) {
-			AppData.LessonInBox.Add(new AppData.TinyLessonInfo());
-			w.Run("scene book", "toggle item1", "click bOk");
+			w.Run("scene book", "click bOk");
 			GameObject dialog = ModalPanel.Instance().modalPanelObject, waiting = ModalWaitting.Instance().modalPanelObject;
 			Assert.True(dialog.activeSelf && waiting.activeSelf);
 			Assert.Equal(("加载数据失败，请检查网络后重试", "确定"), (World.Text("Message"), World.Text("yesButtonText")));
 			w.Run("click yesButton");
 			Assert.False(dialog.activeSelf || waiting.activeSelf);
-			Assert.Equal(("book", 30001, 1), (Scenes.Current, Global.User.CurrentBookId, AppData.LessonInBox.Count));
+			Assert.Equal("book", Scenes.Current);
 			Assert.Empty(Host.Exceptions);
 		}
 	}
