@@ -60,7 +60,7 @@ public static class Player
         postJson.Add("major_ver", Global.MajorVer.ToString());
         postJson.Add("minor_ver", Global.MinorVer.ToString());
         postJson.Add("revision_ver", Global.RevisionVer.ToString());
-        postJson.Add("client_type", Global.ClinetType.ToString());
+        postJson.Add("client_type", Global.ClientType.ToString());
         WWW www = AppData.POST(Global.Server + "userstudy.php", postJson);
         if (!string.IsNullOrEmpty(www.error))
         {

@@ -128,7 +128,7 @@ public class Global
 	public static string VoiceServer = "http://voice.wordapp.example/";
 	public static string ScoreServer = "http://203.0.113.10/api/tencent/wordscore.php";
 	public static string Platform = Global.PLATFORM_ANDROID;
-	public static int ClinetType = 0;
+	public static int ClientType = 0;
 	public static int IsFirstLogin = 0;
 	public static int StartIn = 0;
 
@@ -524,14 +524,14 @@ public class Global
 	}
 
 	// 东西增加 counter
-	public static void AddConverWord(int wordId)
+	public static void AddConvertWord(int wordId)
 	{
 		// 大于白匣子积累，则计数
 		if (WordSort.IsWordRemember(wordId) == true) {
 			// 计数前确保没有添加过
 			bool isExist = false;
-			foreach (int woedIdLoop in Global.User.ConvertWordList) {
-				if (woedIdLoop == wordId) {
+			foreach (int wordIdLoop in Global.User.ConvertWordList) {
+				if (wordIdLoop == wordId) {
 					isExist = true;
 					break;
 				}
@@ -844,104 +844,104 @@ public class Global
 		System.TimeSpan span = AppData.BelvotoNow.Date - lessonInfo.StudyTime.Date;
 		if (lessonInfo.StudyLoop == 0)
 		{
-			if (lessonInfo.BookType == 0)
+			if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW)
 			{
 				switch (lessonInfo.BoxId)
 				{
-					case 0:
-					case 1:
-					case 2:
+					case Global.INITBOX:
+					case Global.ALLBOX:
+					case Global.WHITEBOX:
 						{
 							return 0;
 						}
 
-					case 3:
+					case Global.YELLOWBOX:
 						{
 							return 0;
 						}
 
-					case 4:
+					case Global.GREENBOX:
 						{
 							return (1 - (int)span.TotalDays);
 						}
 
-					case 5:
+					case Global.BLUEBOX:
 						{
 							return (2 - (int)span.TotalDays);
 						}
-					case 6:
+					case Global.PURPLEBOX:
 						{
 							return (6 - (int)span.TotalDays);
 						}
 				}
 			}
-			else if (lessonInfo.BookType == 1)
+			else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK)
 			{
 				switch (lessonInfo.BoxId)
 				{
-					case 0:
-					case 1:
-					case 2:
+					case Global.INITBOX:
+					case Global.ALLBOX:
+					case Global.WHITEBOX:
 						return 0;
-					case 3:
+					case Global.YELLOWBOX:
 						return 0;
-					case 4:
+					case Global.GREENBOX:
 						return (1 - (int)span.TotalDays);
-					case 5:
+					case Global.BLUEBOX:
 						return (1 - (int)span.TotalDays);
-					case 6:
+					case Global.PURPLEBOX:
 						return (6 - (int)span.TotalDays);
 				}
 			}
 		}
 		else
 		{
-			if (lessonInfo.BookType == 0)
+			if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW)
 			{
 				switch (lessonInfo.BoxId)
 				{
-					case 0:
-					case 1:
-					case 2:
+					case Global.INITBOX:
+					case Global.ALLBOX:
+					case Global.WHITEBOX:
 						{
 							return 0;
 						}
 
-					case 3:
+					case Global.YELLOWBOX:
 						{
 							return 0;
 						}
 
-					case 4:
+					case Global.GREENBOX:
 						{
 							return (1 - (int)span.TotalDays);
 						}
 
-					case 5:
+					case Global.BLUEBOX:
 						{
 							return (2 - (int)span.TotalDays);
 						}
-					case 6:
+					case Global.PURPLEBOX:
 						{
 							return (6 - (int)span.TotalDays);
 						}
 				}
 			}
-			else if (lessonInfo.BookType == 1)
+			else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK)
 			{	
 				switch (lessonInfo.BoxId)
 				{
-					case 0:
-					case 1:
-					case 2:
+					case Global.INITBOX:
+					case Global.ALLBOX:
+					case Global.WHITEBOX:
 						return 0;
-					case 3:
+					case Global.YELLOWBOX:
 						return 0;
-					case 4:
+					case Global.GREENBOX:
 						return (1 - (int)span.TotalDays);
-					case 5:
+					case Global.BLUEBOX:
 						return (1 - (int)span.TotalDays);
-					case 6:
+					case Global.PURPLEBOX:
 						return (6 - (int)span.TotalDays);
 				}
 			}
@@ -1003,8 +1003,8 @@ public class Global
 		
 		string word_complete = string.Empty;
 		string word_status = string.Empty;
-		string word_dict = string.Empty;
-		string word_fog = string.Empty;
+		string word_difficult = string.Empty;
+		string word_focus = string.Empty;
 		
 		if (isComplete == 1) {
 			word_complete = "all";
@@ -1020,17 +1020,17 @@ public class Global
 			}
 		}
 
-		foreach (AppData.LessonInfo.TinyWordInfo loopWroad in Global.User.CurrentLesson.WordList) {
-			word_status += loopWroad.WordId.ToString() + "," + loopWroad.RightTimes.ToString() + "," + loopWroad.WrongTimes.ToString()
-				+ "," + loopWroad.MemId.ToString() + ";";
+		foreach (AppData.LessonInfo.TinyWordInfo twiLoop in Global.User.CurrentLesson.WordList) {
+			word_status += twiLoop.WordId.ToString() + "," + twiLoop.RightTimes.ToString() + "," + twiLoop.WrongTimes.ToString()
+				+ "," + twiLoop.MemId.ToString() + ";";
 		}
 
 		foreach (int wordId in Global.User.CurrentLesson.DifficultVocabulary) {
-			word_dict += wordId.ToString() + ",";
+			word_difficult += wordId.ToString() + ",";
 		}
 
 		foreach (int wordId in Global.User.CurrentLesson.FocusList) {
-			word_fog += wordId.ToString() + ",";
+			word_focus += wordId.ToString() + ",";
 		}
 
 		if (isComplete == 0) {
@@ -1053,9 +1053,9 @@ public class Global
 		jsonStr.Add("box_id", Global.User.CurrentLesson.BoxId.ToString());
 		jsonStr.Add("old_box_id", OldBoxId.ToString());
 		jsonStr.Add("complete_word", word_complete);
-		jsonStr.Add("word_array", word_dict);
+		jsonStr.Add("word_array", word_difficult);
 		jsonStr.Add("study_loop", Global.User.CurrentLesson.StudyLoop.ToString());
-		jsonStr.Add("word_mem", word_fog);
+		jsonStr.Add("word_mem", word_focus);
 		jsonStr.Add("word_status", word_status);
 		jsonStr.Add("word_queue", string.Empty);
 		jsonStr.Add("lesson_timer", Global.User.CurrentLesson.LessonTimer.ToString());
@@ -1064,10 +1064,7 @@ public class Global
 		jsonStr.Add("word_num", Global.User.CurrentLesson.WordList.Count.ToString());
 		string getUrl = Global.Server + "userstudy.php";
 		Global.Log("SaveLessonRecord :" + getUrl);
-		UnityEngine.WWW res = AppData.POST(getUrl, jsonStr);
-		
-		
-		return res;
+		return AppData.POST(getUrl, jsonStr);
 	}
 	
 	// 保存用户最终统计数值

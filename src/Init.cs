@@ -44,8 +44,8 @@ public class Init : MonoBehaviour
          
         bool bShowWindow = false;
         
-        Global.ClinetType = 1;
-        Global.Platform = "win";
+        Global.ClientType = Global.CLIENT_TYPE_WIN;
+        Global.Platform = Global.PLATFORM_WIN;
         //屏幕分辨率
 
         if (!Application.isEditor)   //非Editor模式
@@ -68,7 +68,7 @@ public class Init : MonoBehaviour
             SetWindowLong(GetForegroundWindow(), GWL_STYLE, WS_BORDER);//去掉外边框
             // Places the window at screenPosition and sizes it to the desktop resolution; the
             // result is not checked.
-            bool hr = SetWindowPos(GetForegroundWindow(), 0, ((int)screenPosition.x), ((int)screenPosition.y), Screen.currentResolution.width,
+            SetWindowPos(GetForegroundWindow(), 0, ((int)screenPosition.x), ((int)screenPosition.y), Screen.currentResolution.width,
                  Screen.currentResolution.height, SWP_SHOWWINDOW);
         }
         else
@@ -79,11 +79,10 @@ public class Init : MonoBehaviour
             Debug.Log("======================PlayerPrefs  DeleteAll===================");
         }
 
-        // Existence is checked on Global.DebugFile but the text is read from config.txt, relative
-        // to the working directory.
+        // Global.DebugFile is read relative to the working directory.
         if (File.Exists(Global.DebugFile))
         {
-            string key = File.ReadAllText("config.txt");
+            string key = File.ReadAllText(Global.DebugFile);
 
             // A substring match, so DEBUGMODE=1 anywhere in the file turns debug mode on.
             if (key.IndexOf("DEBUGMODE=1") != -1)

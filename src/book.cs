@@ -353,7 +353,7 @@ public class book:MonoBehaviour
         postJson.Add("major_ver", Global.MajorVer.ToString());
         postJson.Add("minor_ver", Global.MinorVer.ToString());
         postJson.Add("revision_ver", Global.RevisionVer.ToString());
-        postJson.Add("client_type", Global.ClinetType.ToString());
+        postJson.Add("client_type", Global.ClientType.ToString());
         Global.Log("LoadAndQuit:" + url);
         WWW www = AppData.POST(url, postJson);
         yield return www;

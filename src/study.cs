@@ -773,7 +773,7 @@ public class study : MonoBehaviour
         if (WordSort.IsWordRemember(AppData.CurrentWord.WordId))
         {
             Global.User.CurrentLesson.CompleteWordList.Add(AppData.CurrentWord.WordId);
-            Global.AddConverWord(AppData.CurrentWord.WordId);
+            Global.AddConvertWord(AppData.CurrentWord.WordId);
         }
 
         StatePoint();
@@ -845,7 +845,7 @@ public class study : MonoBehaviour
         if (WordSort.IsWordRemember(AppData.CurrentWord.WordId))
         {
             Global.User.CurrentLesson.CompleteWordList.Add(AppData.CurrentWord.WordId);
-            Global.AddConverWord(AppData.CurrentWord.WordId);
+            Global.AddConvertWord(AppData.CurrentWord.WordId);
             if (Global.User.CurrentBoxId == 5)
             {
                 Global.User.TodayCompleteWord++;
@@ -1076,7 +1076,7 @@ public class study : MonoBehaviour
         jsonStr.Add("major_ver", Global.MajorVer.ToString());
         jsonStr.Add("minor_ver", Global.MinorVer.ToString());
         jsonStr.Add("revision_ver", Global.RevisionVer.ToString());
-        jsonStr.Add("client_type", Global.ClinetType.ToString());
+        jsonStr.Add("client_type", Global.ClientType.ToString());
 
         Global.Log("LoadBookRecord:" + url);
         www = AppData.POST(url, jsonStr);
@@ -1744,7 +1744,7 @@ public class study : MonoBehaviour
         if (WordSort.IsWordRemember(AppData.CurrentWord.WordId))
         {
             Global.User.CurrentLesson.CompleteWordList.Add(AppData.CurrentWord.WordId);
-            Global.AddConverWord(AppData.CurrentWord.WordId);
+            Global.AddConvertWord(AppData.CurrentWord.WordId);
         }
 
         StatePoint();

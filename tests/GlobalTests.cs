@@ -118,7 +118,7 @@ public class GlobalTests
 		Global.User.ConvertWordList.Clear();
 		Global.UserStatisticReset();
 		foreach (int id in new[] { 1201, 1202, 1201, 1203 }) {
-			Global.AddConverWord(id);
+			Global.AddConvertWord(id);
 		}
 		Assert.Equal((1, 1201), (Global.User.TodayConvertWord, Global.User.ConvertWordList.Single()));
 		Global.User.TodayLearnWord = Global.User.TodayStudySec = 5;

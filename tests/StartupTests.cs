@@ -6,11 +6,11 @@ public class StartupTests
 	[Fact]
 	public void InitReadsTheSettingsAndBootLoadsTheSavedRecord()
 	{
-		Global.MajorVer = Global.MinorVer = Global.RevisionVer = Global.ClinetType = Global.DebugMode = 9;
+		Global.MajorVer = Global.MinorVer = Global.RevisionVer = Global.ClientType = Global.DebugMode = 9;
 		Global.Platform = Global.PLATFORM_ANDROID;
 		using (World w = new World()) {
 			string url = "http://127.0.0.1:" + w.Port + "/";
-			Assert.Equal(new[] { 4, 30, 0, 1, 1 }, new[] { Global.MajorVer, Global.MinorVer, Global.RevisionVer, Global.ClinetType, Global.DebugMode });
+			Assert.Equal(new[] { 4, 30, 0, 1, 1 }, new[] { Global.MajorVer, Global.MinorVer, Global.RevisionVer, Global.ClientType, Global.DebugMode });
 			Assert.Equal("win", Global.Platform);
 			Assert.Equal((url + "api/word/", url, url + "api/tencent/wordscore.php"), (Global.Server, Global.VoiceServer, Global.ScoreServer));
 			Assert.Null(Global.User.RecordLesson);
