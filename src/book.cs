@@ -141,57 +141,57 @@ public class book:MonoBehaviour
     void OnFreeClick()
     {
         UnSelectLexicon();
-        SelectLexicon(3);
+        SelectLexicon(Global.LEXICON_FREE);
         FillListBoxBook();
 
     }
     void OnPrimaryClick()
     {
         UnSelectLexicon();
-        SelectLexicon(5);
+        SelectLexicon(Global.LEXICON_PRIMARY);
         FillListBoxBook();
     }
     void OnJuniorClick()
     {
         UnSelectLexicon();
-        SelectLexicon(1);
+        SelectLexicon(Global.LEXICON_JUNIOR);
         FillListBoxBook();
     }
     void OnSeniorClick()
     {
         UnSelectLexicon();
-        SelectLexicon(2);
+        SelectLexicon(Global.LEXICON_SENIOR);
         FillListBoxBook();
     }
     void OnCet4Click()
     {
         UnSelectLexicon();
-        SelectLexicon(4);
+        SelectLexicon(Global.LEXICON_CET4);
         FillListBoxBook();
 
     }
     void OnCet6Click()
     {
         UnSelectLexicon();
-        SelectLexicon(6);
+        SelectLexicon(Global.LEXICON_CET6);
         FillListBoxBook();
     }
     void OnToeflClick()
     {
         UnSelectLexicon();
-        SelectLexicon(9);
+        SelectLexicon(Global.LEXICON_TOEFL);
         FillListBoxBook();
     }
     void OnPostClick()
     {
         UnSelectLexicon();
-        SelectLexicon(7);
+        SelectLexicon(Global.LEXICON_POST);
         FillListBoxBook();
     }
     void OnIeltsClick()
     {
         UnSelectLexicon();
-        SelectLexicon(8);
+        SelectLexicon(Global.LEXICON_IELTS);
         FillListBoxBook();
     }
     /// <summary>
@@ -292,39 +292,39 @@ public class book:MonoBehaviour
     void SelectLexicon(int LexiconId)
     {
         tmpLexiconId = LexiconId;
-        if (LexiconId == 3)
+        if (LexiconId == Global.LEXICON_FREE)
         {
             bFree.image.overrideSprite = Resources.Load<Sprite>("book/bookfree_select");
         }
-        if (LexiconId == 5)
+        if (LexiconId == Global.LEXICON_PRIMARY)
         {
             bPrimary.image.overrideSprite = Resources.Load<Sprite>("book/bookprimary_select");
         }
-        if (LexiconId == 1)
+        if (LexiconId == Global.LEXICON_JUNIOR)
         {
             bJunior.image.overrideSprite = Resources.Load<Sprite>("book/bookjunior_select");
         }
-        if (LexiconId == 2)
+        if (LexiconId == Global.LEXICON_SENIOR)
         {
             bSenior.image.overrideSprite = Resources.Load<Sprite>("book/booksenior_select");
         }
-        if (LexiconId == 4)
+        if (LexiconId == Global.LEXICON_CET4)
         {
             bCet4.image.overrideSprite = Resources.Load<Sprite>("book/bookcet4_select");
         }
-        if (LexiconId == 6)
+        if (LexiconId == Global.LEXICON_CET6)
         {
             bCet6.image.overrideSprite = Resources.Load<Sprite>("book/bookcet6_select");
         }
-        if (LexiconId == 9)
+        if (LexiconId == Global.LEXICON_TOEFL)
         {
             bToefl.image.overrideSprite = Resources.Load<Sprite>("book/booktoefl_select");
         }
-        if (LexiconId == 7)
+        if (LexiconId == Global.LEXICON_POST)
         {
             bPost.image.overrideSprite = Resources.Load<Sprite>("book/bookpost_select");
         }
-        if (LexiconId == 8)
+        if (LexiconId == Global.LEXICON_IELTS)
         {
             bIelts.image.overrideSprite = Resources.Load<Sprite>("book/bookielts_select");
         }
