@@ -329,7 +329,7 @@ public class study : MonoBehaviour
         Global.Log("CurrentBoxId " + Global.User.CurrentBoxId + " -> CurrentLesson.BoxId " +
                    Global.User.CurrentLesson.BoxId);
         Global.User.CurrentBoxId = Global.User.CurrentLesson.BoxId;
-        Global.UserStatus.BackTimerStatus = 1;
+        Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_VALID;
 
         Global.Log("=================before Sound.LoadNetAudio() ");
         if (Microphone.devices.Length != 0 && Global.User.UserGroup <= 2)
@@ -355,19 +355,19 @@ public class study : MonoBehaviour
 
         // Only boxes 2 to 5 have a per-colour daily total. Other box ids still add to
         // TodayValidSec and the lesson timer.
-        if (Global.User.CurrentLesson.BoxId == 2)
+        if (Global.User.CurrentLesson.BoxId == Global.WHITEBOX)
         {
             Global.User.TodayWhiteValidSec += ValidCountSec;
         }
-        else if (Global.User.CurrentLesson.BoxId == 3)
+        else if (Global.User.CurrentLesson.BoxId == Global.YELLOWBOX)
         {
             Global.User.TodayYellowValidSec += ValidCountSec;
         }
-        else if (Global.User.CurrentLesson.BoxId == 4)
+        else if (Global.User.CurrentLesson.BoxId == Global.GREENBOX)
         {
             Global.User.TodayGreenValidSec += ValidCountSec;
         }
-        else if (Global.User.CurrentLesson.BoxId == 5)
+        else if (Global.User.CurrentLesson.BoxId == Global.BLUEBOX)
         {
             Global.User.TodayBlueValidSec += ValidCountSec;
         }
@@ -846,7 +846,7 @@ public class study : MonoBehaviour
         {
             Global.User.CurrentLesson.CompleteWordList.Add(AppData.CurrentWord.WordId);
             Global.AddConvertWord(AppData.CurrentWord.WordId);
-            if (Global.User.CurrentBoxId == 5)
+            if (Global.User.CurrentBoxId == Global.BLUEBOX)
             {
                 Global.User.TodayCompleteWord++;
             }
@@ -920,8 +920,8 @@ public class study : MonoBehaviour
             float TotalStudy = (float) (Global.User.TotalStudySec + Global.User.TodayStudySec)/60;
             float TotalValid = (float) (Global.User.TotalValidSec + Global.User.TodayValidSec)/60;
             float TotalExam = (float) (Global.User.TotalExamSec + Global.User.TodayExamSec)/60;
-            int TodayCompleteWord = (int) Global.User.TodayCompleteWord;
-            int TotalCompleteWord = (int) Global.User.TotalCompleteWord + Global.User.TodayCompleteWord;
+            int TodayCompleteWord = Global.User.TodayCompleteWord;
+            int TotalCompleteWord = Global.User.TotalCompleteWord + Global.User.TodayCompleteWord;
 
             float TodaySpeed = 0;
             if (Global.User.TodayStudySec != 0)
@@ -1149,7 +1149,7 @@ public class study : MonoBehaviour
 
         // The follow-up round always uses box 3. Only words not marked complete are loaded into
         // it.
-        Global.User.CurrentBoxId = 3;
+        Global.User.CurrentBoxId = Global.YELLOWBOX;
         AppData.StudyWordList.Clear();
         if (Global.User.CurrentLesson == null)
         {
@@ -1163,7 +1163,7 @@ public class study : MonoBehaviour
                 AppData.StudyWordList.Add(tinyWord.WordId);
             }
         }
-        Global.User.CurrentLesson.BoxId = 3;
+        Global.User.CurrentLesson.BoxId = Global.YELLOWBOX;
 
         WordSort.InitWord(Global.User.CurrentLesson, Global.User.TrueMemoryEngine);
 
@@ -1178,8 +1178,8 @@ public class study : MonoBehaviour
         float TotalStudy = (float) (Global.User.TotalStudySec + Global.User.TodayStudySec)/60;
         float TotalValid = (float) (Global.User.TotalValidSec + Global.User.TodayValidSec)/60;
         float TotalExam = (float) (Global.User.TotalExamSec + Global.User.TodayExamSec)/60;
-        int TodayCompleteWord = (int) Global.User.TodayCompleteWord;
-        int TotalCompleteWord = (int) Global.User.TotalCompleteWord + Global.User.TodayCompleteWord;
+        int TodayCompleteWord = Global.User.TodayCompleteWord;
+        int TotalCompleteWord = Global.User.TotalCompleteWord + Global.User.TodayCompleteWord;
 
         float TodaySpeed = 0;
         if (Global.User.TodayStudySec != 0)
@@ -1233,168 +1233,168 @@ public class study : MonoBehaviour
     {
         if (lessonInfo.StudyLoop == 0)
         {
-            if (lessonInfo.BookType == 0)
+            if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW)
             {
                 //Book One
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                        lessonInfo.BoxId = 3;
+                    case Global.INITBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
-                    case 1:
-                        lessonInfo.BoxId = 3;
+                    case Global.ALLBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
-                    case 2:
-                        lessonInfo.BoxId = 3;
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4;
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 4:
-                        lessonInfo.BoxId = 5;
+                    case Global.GREENBOX:
+                        lessonInfo.BoxId = Global.BLUEBOX;
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6;
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX;
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3;
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
                 }
             }
-            else if (lessonInfo.BookType == 1)
+            else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK)
             {
                 // Book Two
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                        lessonInfo.BoxId = 4;
+                    case Global.INITBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 1:
-                        lessonInfo.BoxId = 4;
+                    case Global.ALLBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 2:
-                        lessonInfo.BoxId = 4;
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4;
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 6;
+                            lessonInfo.BoxId = Global.PURPLEBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5;
+                            lessonInfo.BoxId = Global.BLUEBOX;
                         }
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6;
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX;
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3;
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
                 }
             }
         }
         else
         {
-            if (lessonInfo.BookType == 0)
+            if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW)
             {
                 //Book One
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
+                    case Global.INITBOX:
                     {
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 4;
+                            lessonInfo.BoxId = Global.GREENBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 3;
+                            lessonInfo.BoxId = Global.YELLOWBOX;
                         }
                         break;
                     }
-                    case 1:
+                    case Global.ALLBOX:
                     {
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 4;
+                            lessonInfo.BoxId = Global.GREENBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 3;
+                            lessonInfo.BoxId = Global.YELLOWBOX;
                         }
                         break;
                     }
-                    case 2:
+                    case Global.WHITEBOX:
                     {
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 4;
+                            lessonInfo.BoxId = Global.GREENBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 3;
+                            lessonInfo.BoxId = Global.YELLOWBOX;
                         }
                         break;
                     }
-                    case 3:
-                        lessonInfo.BoxId = 4;
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 6;
+                            lessonInfo.BoxId = Global.PURPLEBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5;
+                            lessonInfo.BoxId = Global.BLUEBOX;
                         }
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6;
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX;
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3;
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
                 }
             }
-            else if (lessonInfo.BookType == 1)
+            else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK)
             {
                 // Book Two
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                        lessonInfo.BoxId = 4;
+                    case Global.INITBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 1:
-                        lessonInfo.BoxId = 4;
+                    case Global.ALLBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 2:
-                        lessonInfo.BoxId = 4;
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4;
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX;
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                     {
                         if ((lessonInfo.DifficultVocabulary.Count == 0) && (lessonInfo.FocusList.Count == 0))
                         {
-                            lessonInfo.BoxId = 6;
+                            lessonInfo.BoxId = Global.PURPLEBOX;
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5;
+                            lessonInfo.BoxId = Global.BLUEBOX;
                         }
                         break;
                     }
-                    case 5:
-                        lessonInfo.BoxId = 6;
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX;
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3;
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX;
                         break;
                 }
             }
@@ -1498,7 +1498,7 @@ public class study : MonoBehaviour
             pShow.SetActive(true);
             spMic.gameObject.SetActive(false);
             spAudio.gameObject.SetActive(false);
-            RemainMS = 5;
+            RemainMS = Global.TIME_TO_SHOW;
             tSec.text = RemainMS.ToString();
             tSec.gameObject.SetActive(true);
         }
@@ -1525,8 +1525,7 @@ public class study : MonoBehaviour
             else
                 nick = Global.User.NickName;
 
-            var tmp = se.Words.Replace("%nickname%", nick).Replace("%title%", Global.User.Title);
-            tTalk.text = tmp;
+            tTalk.text = se.Words.Replace("%nickname%", nick).Replace("%title%", Global.User.Title);
         }
     }
 
@@ -1543,9 +1542,9 @@ public class study : MonoBehaviour
         // After 60 idle seconds the clock stops and a modal asks the learner to continue. The idle
         // minute is never added to the valid-time totals, because OnClick is what moves
         // ValidCountSec into them.
-        if (ValidCountSec >= 60*1)
+        if (ValidCountSec >= Global.UserStatus.ASSISTANT_BREAK_TIME)
         {
-            Global.UserStatus.BackTimerStatus = 0;
+            Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_PAUSE;
 
             Global.UserStatus.AssistantTotalTimesInLoop = 0;
             Global.UserStatus.AssistantErrorTimesInLoop = 0;
@@ -1583,12 +1582,12 @@ public class study : MonoBehaviour
             // Every 5 minutes of running clock, the assistant comments on the error rate since the
             // last check. The per-loop counters are then cleared so each window is judged on its
             // own.
-            if (Global.UserStatus.BackTimerValidSec >= 60*5)
+            if (Global.UserStatus.BackTimerValidSec >= Global.UserStatus.ASSISTANT_VALID_LOOP)
             {
                 Global.UserStatus.BackTimerValidSec = 0;
 
                 //检测学习中的错误率
-                if (Global.UserStatus.AssistantTotalTimesInLoop < 15)
+                if (Global.UserStatus.AssistantTotalTimesInLoop < Global.UserStatus.ASSISTANT_LOOP_CLICK)
                 {
                     if (Global.UserStatus.AssistantTiredTimes == 0)
                     {
@@ -1618,7 +1617,7 @@ public class study : MonoBehaviour
                     // a short-tired message.
                     var rate = (double) Global.UserStatus.AssistantErrorTimesInLoop/
                                (double) Global.UserStatus.AssistantTotalTimesInLoop;
-                    if (rate > 0.6)
+                    if (rate > Global.UserStatus.ASSISTANT_LOOP_ERROR_PERCENT)
                     {
                         if (Global.UserStatus.AssistantTiredShortTimes == 0)
                         {
@@ -1644,7 +1643,7 @@ public class study : MonoBehaviour
 
             // Gives the assistant a chance to speak every 20 counted seconds. ShowAssistant only
             // shows something if an event is queued.
-            if (Global.UserStatus.BackTimerSec%20 == 0)
+            if (Global.UserStatus.BackTimerSec%Global.UserStatus.ASSISTANT_ACTION_TIME == 0)
             {
                 //提示小助手抢话
                 ShowAssistant();
@@ -1655,7 +1654,7 @@ public class study : MonoBehaviour
             //防止重复出事件
             if (Global.UserStatus.AssistantStudyHardMode == 0)
             {
-                if (Global.User.TodayValidSec >= 30*60)
+                if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_FIRST_REST)
                 {
                     SpriteAct.AddEvent("StudyHard30", 1);
                     Global.UserStatus.AssistantStudyHardMode++;
@@ -1666,7 +1665,7 @@ public class study : MonoBehaviour
             {
                 if (Global.UserStatus.AssistantStudyHardMode == 1)
                 {
-                    if (Global.User.TodayValidSec >= 60*60)
+                    if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_SECOND_REST)
                     {
                         SpriteAct.AddEvent("StudyHard60", 1);
                         Global.UserStatus.AssistantStudyHardMode++;
@@ -1677,7 +1676,7 @@ public class study : MonoBehaviour
                 {
                     if (Global.UserStatus.AssistantStudyHardMode == 2)
                     {
-                        if (Global.User.TodayValidSec >= 120*60)
+                        if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_THIRD_REST)
                         {
                             SpriteAct.AddEvent("StudyHard120", 1);
                             Global.UserStatus.AssistantStudyHardMode++;
@@ -1693,7 +1692,7 @@ public class study : MonoBehaviour
             {
                 // The 500-error notice fires once per status object, since the flag is never reset
                 // here.
-                if (Global.UserStatus.AssistantTotalErrorTimes >= 500)
+                if (Global.UserStatus.AssistantTotalErrorTimes >= Global.UserStatus.ASSISTANT_TOTAL_ERROR)
                 {
                     SpriteAct.AddEvent("StudyHard500", 1);
                     Global.UserStatus.AssistantErrorToMany = 1;
@@ -1766,7 +1765,7 @@ public class study : MonoBehaviour
 
         // A status of 0 freezes the whole clock: the countdowns and all time counting. CheckTime
         // sets it to 0 after a minute without input, and GoOnStudy sets it back to 1.
-        if (Global.UserStatus.BackTimerStatus == 0)
+        if (Global.UserStatus.BackTimerStatus == Global.UserStatus.BACK_TIMER_PAUSE)
             return;
 
         tmpMilliSec += 20;
@@ -2022,12 +2021,11 @@ public class study : MonoBehaviour
         for (int i = 0; i < fSamples.Length; i++)
         {
             sSamples[i] = (short) (fSamples[i]*rescaleFactor);
-            var byteArr = new byte[2];
-            byteArr = BitConverter.GetBytes(sSamples[i]);
+            var byteArr = BitConverter.GetBytes(sSamples[i]);
             byteArr.CopyTo(resample, i*2);
         }
 
-        MemoryStream finalOuputMs = new MemoryStream();
+        MemoryStream finalOutputMs = new MemoryStream();
         // The raw data is labelled as 16 kHz mono. The clip's own frequency and channel count are
         // not read.
         NAudio.Wave.WaveFormat newFormat = new NAudio.Wave.WaveFormat(16000, bitRate, 1);
@@ -2036,12 +2034,11 @@ public class study : MonoBehaviour
 
         // The writer must be disposed before ToArray so the final MP3 frames are flushed into the
         // stream.
-        using (LameMP3FileWriter writer = new LameMP3FileWriter(finalOuputMs, rw.WaveFormat, bitRate))
+        using (LameMP3FileWriter writer = new LameMP3FileWriter(finalOutputMs, rw.WaveFormat, bitRate))
         {
             rw.CopyTo(writer);
         }
-        byte[] finalMemStream = finalOuputMs.ToArray();
-        return finalMemStream;
+        return finalOutputMs.ToArray();
     }
 
     /// <summary>
@@ -2086,7 +2083,7 @@ public class study : MonoBehaviour
     void GoOnStudy()
     {
         modalPanel.ClosePanel();
-        Global.UserStatus.BackTimerStatus = 1;
+        Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_VALID;
         ValidCountSec = 0;
     }
 
@@ -2096,7 +2093,7 @@ public class study : MonoBehaviour
     /// </summary>
     void ShowWord()
     {
-        if (Global.User.CurrentBoxId != 2)
+        if (Global.User.CurrentBoxId != Global.WHITEBOX)
         {
             tWord.text = AppData.CurrentWord.Word;
             tWord.gameObject.SetActive(true);
@@ -2139,11 +2136,11 @@ public class study : MonoBehaviour
     void SetIpaExplain()
     {
         float f = 0;
-        if (Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX)
         {
-            foreach (float i in WList)
+            foreach (float width in WList)
             {
-                f += i;
+                f += width;
             }
         }
         else
@@ -2222,7 +2219,7 @@ public class study : MonoBehaviour
         pSpell.SetActive(true);
 
         // Words longer than 7 characters get 50 seconds instead of 30.
-        RemainMS = 30;
+        RemainMS = Global.TIME_TO_SPELL;
         if (AppData.CurrentWord.Word.Length > 7)
         {
             RemainMS = 50;
@@ -2245,7 +2242,7 @@ public class study : MonoBehaviour
 
         pSpell.SetActive(true);
 
-        RemainMS = 30;
+        RemainMS = Global.TIME_TO_GUESS;
         if (AppData.CurrentWord.Word.Length > 7)
         {
             RemainMS = 50;
@@ -2270,7 +2267,7 @@ public class study : MonoBehaviour
 
         pSpell.SetActive(true);
 
-        RemainMS = 30;
+        RemainMS = Global.TIME_TO_FILL;
         if (AppData.CurrentWord.Word.Length > 7)
         {
             RemainMS = 50;
@@ -2324,7 +2321,7 @@ public class study : MonoBehaviour
                 // For box 3, showpos letters are blanked in a row, starting from a random position
                 // below holepos. For example, "banana" (length 6) gives showpos 3 and holepos 4,
                 // so the blanks start at index 0–3 and always fit inside the word.
-                if (Global.User.CurrentBoxId == 3)
+                if (Global.User.CurrentBoxId == Global.YELLOWBOX)
                 {
                     int showpos = 0;
                     int holepos = 0;
@@ -2542,7 +2539,7 @@ public class study : MonoBehaviour
                     // 处理填空显示部分
                     tExplain.text = selectChn;
                     // Sentences of 120 characters or more use the small font.
-                    if ((tWord.text.Length >= 120))
+                    if (tWord.text.Length >= 120)
                     {
                         tWord.fontSize = 17;
                         tExplain.fontSize = 17;
@@ -2576,7 +2573,7 @@ public class study : MonoBehaviour
                     }
                     // 处理填空显示部分
                     tExplain.text = selectChn;
-                    if ((tWord.text.Length >= 120))
+                    if (tWord.text.Length >= 120)
                     {
                         tWord.fontSize = 17;
                         tExplain.fontSize = 17;
@@ -2593,7 +2590,7 @@ public class study : MonoBehaviour
             }
             catch (Exception e)
             {
-                Global.Error(("SetWord" + e));
+                Global.Error("SetWord" + e);
                 fillInMode = 1;
             }
 
@@ -2993,7 +2990,7 @@ public class study : MonoBehaviour
             
             // Only box 2 builds letter objects. The other boxes go to a typing test after the
             // focus point.
-            if (Global.User.CurrentBoxId == 2)
+            if (Global.User.CurrentBoxId == Global.WHITEBOX)
             {
                 if (Global.User.EnableDivide == 0)
                 {
@@ -3059,24 +3056,24 @@ public class study : MonoBehaviour
         }
         else if (AppData.CurrentWord.UseMemId == -1)
         {
-            SetMemByType(6);
-            ClickMemButton(6);
+            SetMemByType(Global.MEM_USER);
+            ClickMemButton(Global.MEM_USER);
         }
         else
         {
-            foreach (AppData.Mnemonic mem1 in AppData.CurrentWord.MemList)
+            foreach (AppData.Mnemonic mem in AppData.CurrentWord.MemList)
             {
-                if (mem1.Id == AppData.CurrentWord.UseMemId)
+                if (mem.Id == AppData.CurrentWord.UseMemId)
                 {
-                    SetMemByType(mem1.MemType);
-                    ClickMemButton(mem1.MemType);
+                    SetMemByType(mem.MemType);
+                    ClickMemButton(mem.MemType);
                 }
             }
         }
         // Each type button's preview text is filled from the first aid of that type, or left blank
         // when there is none.
         AppData.Mnemonic tmpMem;
-        tmpMem = GetMemByType(3);
+        tmpMem = GetMemByType(Global.MEM_MORPHEME);
         if (tmpMem != null && tmpMem.Context != String.Empty)
         {
             tMemM.text = tmpMem.Context;
@@ -3085,7 +3082,7 @@ public class study : MonoBehaviour
         {
             tMemM.text = String.Empty;
         }
-        tmpMem = GetMemByType(1);
+        tmpMem = GetMemByType(Global.MEM_HOMOPHONIC);
         if (tmpMem != null && tmpMem.Context != String.Empty)
         {
             tMemH.text = tmpMem.Context;
@@ -3094,7 +3091,7 @@ public class study : MonoBehaviour
         {
             tMemH.text = String.Empty;
         }
-        tmpMem = GetMemByType(2);
+        tmpMem = GetMemByType(Global.MEM_CODING);
         if (tmpMem != null && tmpMem.Context != String.Empty)
         {
             tMemC.text = tmpMem.Context;
@@ -3103,7 +3100,7 @@ public class study : MonoBehaviour
         {
             tMemC.text = String.Empty;
         }
-        tmpMem = GetMemByType(4);
+        tmpMem = GetMemByType(Global.MEM_ANALOGY);
         if (tmpMem != null && tmpMem.Context != String.Empty)
         {
             tMemA.text = tmpMem.Context;
@@ -3118,9 +3115,9 @@ public class study : MonoBehaviour
     void SetMemByType(int memType)
     {
         Global.Log("Mem nums :" + AppData.CurrentWord.MemList.Count);
-        if (memType == 3)
+        if (memType == Global.MEM_MORPHEME)
         {
-            AppData.Mnemonic tmpMem = GetMemByType(3);
+            AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_MORPHEME);
             if (tmpMem != null)
             {
                 AppData.CurrentWord.UseMemId = tmpMem.Id;
@@ -3129,9 +3126,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 1)
+        else if (memType == Global.MEM_HOMOPHONIC)
         {
-            AppData.Mnemonic tmpMem = GetMemByType(1);
+            AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_HOMOPHONIC);
             if (tmpMem != null)
             {
                 AppData.CurrentWord.UseMemId = tmpMem.Id;
@@ -3140,9 +3137,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 2)
+        else if (memType == Global.MEM_CODING)
         {
-            AppData.Mnemonic tmpMem = GetMemByType(2);
+            AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_CODING);
             if (tmpMem != null)
             {
                 AppData.CurrentWord.UseMemId = tmpMem.Id;
@@ -3151,9 +3148,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 4)
+        else if (memType == Global.MEM_ANALOGY)
         {
-            AppData.Mnemonic tmpMem = GetMemByType(4);
+            AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_ANALOGY);
             if (tmpMem != null)
             {
                 AppData.CurrentWord.UseMemId = tmpMem.Id;
@@ -3162,7 +3159,7 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 5)
+        else if (memType == Global.MEM_NET)
         {
             if (AppData.CurrentWord.UseMemId != 0)
             {
@@ -3177,7 +3174,7 @@ public class study : MonoBehaviour
                 }
             }
         }
-        else if (memType == 6)
+        else if (memType == Global.MEM_USER)
         {
             foreach (AppData.Mnemonic tmpMem in AppData.CurrentWord.MemList)
             {
@@ -3191,46 +3188,46 @@ public class study : MonoBehaviour
         }
         else if (memType == 0)
         {
-            AppData.Mnemonic tmpMem = GetMemByType(3);
+            AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_MORPHEME);
             if (tmpMem != null)
             {
                 AppData.CurrentWord.UseMemId = tmpMem.Id;
                 tMemTitle.text = "词素法:";
                 tMemTip.text = tmpMem.Context;
-                ClickMemButton(3);
+                ClickMemButton(Global.MEM_MORPHEME);
                 return;
             }
             else
             {
-                tmpMem = GetMemByType(4);
+                tmpMem = GetMemByType(Global.MEM_ANALOGY);
                 if (tmpMem != null)
                 {
                     AppData.CurrentWord.UseMemId = tmpMem.Id;
                     tMemTitle.text = "类比法:";
                     tMemTip.text = tmpMem.Context;
-                    ClickMemButton(4);
+                    ClickMemButton(Global.MEM_ANALOGY);
                     return;
                 }
                 else
                 {
-                    tmpMem = GetMemByType(2);
+                    tmpMem = GetMemByType(Global.MEM_CODING);
                     if (tmpMem != null)
                     {
                         AppData.CurrentWord.UseMemId = tmpMem.Id;
                         tMemTitle.text = "联想法:";
                         tMemTip.text = tmpMem.Context;
-                        ClickMemButton(2);
+                        ClickMemButton(Global.MEM_CODING);
                         return;
                     }
                     else
                     {
-                        tmpMem = GetMemByType(1);
+                        tmpMem = GetMemByType(Global.MEM_HOMOPHONIC);
                         if (tmpMem != null)
                         {
                             AppData.CurrentWord.UseMemId = tmpMem.Id;
                             tMemTitle.text = "谐音法:";
                             tMemTip.text = tmpMem.Context;
-                            ClickMemButton(1);
+                            ClickMemButton(Global.MEM_HOMOPHONIC);
                             return;
                         }
                     }
@@ -3254,21 +3251,21 @@ public class study : MonoBehaviour
         CurrentMemButtonId = memType;
         switch (memType)
         {
-            case 4:
+            case Global.MEM_ANALOGY:
                 bMemA.interactable = false;
                 break;
-            case 2:
+            case Global.MEM_CODING:
                 bMemC.interactable = false;
                 break;
-            case 1:
+            case Global.MEM_HOMOPHONIC:
                 bMemH.interactable = false;
                 break;
-            case 3:
+            case Global.MEM_MORPHEME:
                 bMemM.interactable = false;
                 break;
-            case 5:
+            case Global.MEM_NET:
                 break;
-            case 6:
+            case Global.MEM_USER:
                 break;
         }
     }
@@ -3283,16 +3280,16 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
 
-        AppData.Mnemonic tmpMem = GetMemByType(4);
+        AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_ANALOGY);
         if (tmpMem != null)
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
             SelectMemId = tmpMem.Id;
         }
-        ClickMemButton(4);
-        SetMemByType(4);
-        UserClickMemType = 4;
+        ClickMemButton(Global.MEM_ANALOGY);
+        SetMemByType(Global.MEM_ANALOGY);
+        UserClickMemType = Global.MEM_ANALOGY;
     }
 
     void OnMemCClick()
@@ -3305,16 +3302,16 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
 
-        AppData.Mnemonic tmpMem = GetMemByType(2);
+        AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_CODING);
         if (tmpMem != null)
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
             SelectMemId = tmpMem.Id;
         }
-        ClickMemButton(2);
-        SetMemByType(2);
-        UserClickMemType = 2;
+        ClickMemButton(Global.MEM_CODING);
+        SetMemByType(Global.MEM_CODING);
+        UserClickMemType = Global.MEM_CODING;
     }
 
     void OnMemHClick()
@@ -3327,16 +3324,16 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
 
-        AppData.Mnemonic tmpMem = GetMemByType(1);
+        AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_HOMOPHONIC);
         if (tmpMem != null)
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
             SelectMemId = tmpMem.Id;
         }
-        ClickMemButton(1);
-        SetMemByType(1);
-        UserClickMemType = 1;
+        ClickMemButton(Global.MEM_HOMOPHONIC);
+        SetMemByType(Global.MEM_HOMOPHONIC);
+        UserClickMemType = Global.MEM_HOMOPHONIC;
     }
 
     void OnMemMClick()
@@ -3349,16 +3346,16 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
 
-        AppData.Mnemonic tmpMem = GetMemByType(3);
+        AppData.Mnemonic tmpMem = GetMemByType(Global.MEM_MORPHEME);
         if (tmpMem != null)
         {
             AppData.CurrentWord.UseMemId = tmpMem.Id;
             tmpMem.Used++;
             SelectMemId = tmpMem.Id;
         }
-        ClickMemButton(3);
-        SetMemByType(3);
-        UserClickMemType = 3;
+        ClickMemButton(Global.MEM_MORPHEME);
+        SetMemByType(Global.MEM_MORPHEME);
+        UserClickMemType = Global.MEM_MORPHEME;
     }
 
     int ShowMemWin;
@@ -3391,7 +3388,7 @@ public class study : MonoBehaviour
             // Only shared aids, or the learner's own, of type 5 are listed.
             if ((AppData.CurrentWord.MemList[i].IsShared) || (AppData.CurrentWord.MemList[i].UserId == Global.User.UserId))
             {
-                if (AppData.CurrentWord.MemList[i].MemType == 5)
+                if (AppData.CurrentWord.MemList[i].MemType == Global.MEM_NET)
                 {
                     MemNList.Add(AppData.CurrentWord.MemList[i]);
                     AddItemToMemN(j, AppData.CurrentWord.MemList[i]);
@@ -3416,10 +3413,10 @@ public class study : MonoBehaviour
     {
         GameObject go = Instantiate(Resources.Load<GameObject>("MemItem"));
 
-        Text[] tt1 = go.GetComponentsInChildren<Text>();
-        tt1[0].text = "贡献者: " + mem.UserName;
-        tt1[1].text = "采纳数: " + mem.Used;
-        tt1[2].text = mem.Context;
+        Text[] texts = go.GetComponentsInChildren<Text>();
+        texts[0].text = "贡献者: " + mem.UserName;
+        texts[1].text = "采纳数: " + mem.Used;
+        texts[2].text = mem.Context;
 
         go.GetComponent<RectTransform>().position = new Vector3(0, index*-90, 0f);
         go.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
@@ -3453,15 +3450,15 @@ public class study : MonoBehaviour
         OnClick("memn");
 
         MemNList[SelectMemIndexInList].Used++;
-        ClickMemButton(5);
+        ClickMemButton(Global.MEM_NET);
         if (Global.FirstNetMem == 0)
         {
             Global.FirstNetMem = 1;
         }
-        SetMemByType(5);
+        SetMemByType(Global.MEM_NET);
         ShowMemWin = 0;
         pMemShowN.SetActive(false);
-        UserClickMemType = 5;
+        UserClickMemType = Global.MEM_NET;
         SelectMemId = MemNList[SelectMemIndexInList].Id;
     }
 
@@ -3524,15 +3521,15 @@ public class study : MonoBehaviour
         {
             return;
         }
-        ClickMemButton(6);
+        ClickMemButton(Global.MEM_USER);
         if (Global.FirstUserMem == 0)
         {
             Global.FirstUserMem = 1;
         }
-        SetMemByType(6);
+        SetMemByType(Global.MEM_USER);
         ShowMemWin = 0;
         pMemShowU.SetActive(false);
-        UserClickMemType = 5;
+        UserClickMemType = Global.MEM_NET;
         AppData.Mnemonic tmpMem = AppData.FindMemPostByCurrentUser();
         if (tmpMem != null)
         {
@@ -3557,7 +3554,7 @@ public class study : MonoBehaviour
             tmpMem.UserId = Global.User.UserId;
             tmpMem.Used = 1;
             tmpMem.OldUsed = 1;
-            tmpMem.MemType = 5;
+            tmpMem.MemType = Global.MEM_NET;
             tmpMem.UserName = Global.User.UserName;
             tmpMem.NickName = Global.User.NickName;
             AppData.CurrentWord.MemList.Add(tmpMem);
@@ -3634,22 +3631,22 @@ public class study : MonoBehaviour
     {
         switch (memType)
         {
-            case 4:
+            case Global.MEM_ANALOGY:
                 bMemA.interactable = true;
                 break;
-            case 2:
+            case Global.MEM_CODING:
                 bMemC.interactable = true;
                 break;
-            case 1:
+            case Global.MEM_HOMOPHONIC:
                 bMemH.interactable = true;
                 break;
-            case 3:
+            case Global.MEM_MORPHEME:
                 bMemM.interactable = true;
                 break;
-            case 5:
+            case Global.MEM_NET:
                 bMemN.interactable = true;
                 break;
-            case 6:
+            case Global.MEM_USER:
                 bMemU.interactable = true;
                 break;
         }
@@ -3725,7 +3722,7 @@ public class study : MonoBehaviour
                 // "pre/ipaChars/ipa/post". Any other count throws and is caught below as a failed
                 // split.
                 int slash = Regex.Matches(di.Divide, "/").Count;
-                String cleandevide = di.Divide;
+                String cleanDivide = di.Divide;
                 if (slash == 0)
                 {
                 }
@@ -3735,10 +3732,10 @@ public class study : MonoBehaviour
                     // "x/yz/ai/w" gives Ipa "ai", IpaStart 1 and IpaEnd 2, over the displayed
                     // "xyzw".
                     string clean = di.Divide.Replace(",", String.Empty);
-                    string[] ndivide1 = clean.Split('/');
-                    di.Ipa = ndivide1[2];
-                    di.IpaStart = ndivide1[0].Length;
-                    di.IpaEnd = ndivide1[0].Length + ndivide1[1].Length - 1;
+                    string[] parts = clean.Split('/');
+                    di.Ipa = parts[2];
+                    di.IpaStart = parts[0].Length;
+                    di.IpaEnd = parts[0].Length + parts[1].Length - 1;
                 }
                 else
                 {
@@ -3746,23 +3743,23 @@ public class study : MonoBehaviour
                 }
                 if (slash == 3)
                 {
-                    string[] ndivide1 = di.Divide.Split('/');
+                    string[] parts = di.Divide.Split('/');
                     // The IPA text, the third part, is dropped from the displayed letters.
-                    cleandevide = ndivide1[0] + ndivide1[1] + ndivide1[3];
+                    cleanDivide = parts[0] + parts[1] + parts[3];
                 }
                 // Commas mark underlines below the letter before them. "ab,c" puts a single line
                 // under index 1, and "ab,,c" a double line. position is the index of the last
                 // non-comma letter, so it matches the index after the commas are removed.
                 int position = -1;
-                for (int i = 0; i < cleandevide.Length; i++)
+                for (int i = 0; i < cleanDivide.Length; i++)
                 {
-                    if (cleandevide[i] != ',')
+                    if (cleanDivide[i] != ',')
                     {
                         position++;
                     }
-                    else if (i + 1 < cleandevide.Length)
+                    else if (i + 1 < cleanDivide.Length)
                     {
-                        if (cleandevide[i + 1] == ',')
+                        if (cleanDivide[i + 1] == ',')
                         {
                             Global.Log("Add doubleline " + position);
                             di.DoubleLine.Add(position);
@@ -3780,7 +3777,7 @@ public class study : MonoBehaviour
                         di.SingleLine.Add(position);
                     }
                 }
-                di.Divide = cleandevide.Replace(",", String.Empty);
+                di.Divide = cleanDivide.Replace(",", String.Empty);
             }
             string l = DivideList.Count + ": ";
             foreach (DivideInfo di in DivideList)
@@ -3821,7 +3818,7 @@ public class study : MonoBehaviour
             }
 
             pWord.SetActive(false);
-            float ww = 0;
+            float totalWidth = 0;
 
             if (UseDivide == 0)
             {
@@ -3837,7 +3834,7 @@ public class study : MonoBehaviour
                     {
                         w1 = ObjectList[i].GetComponent<RectTransform>().sizeDelta.x;
                     }
-                    ww += w1;
+                    totalWidth += w1;
                     WList.Add(w1);
                 }
             }
@@ -3848,15 +3845,15 @@ public class study : MonoBehaviour
                     ObjectList.Add(AddCharacter(i, "Word" + i, DivideList[i]));
                     float w1 = 0;
                     w1 += ObjectList[i].GetComponent<RectTransform>().sizeDelta.x;
-                    ww += w1;
+                    totalWidth += w1;
                     WList.Add(w1);
                 }
             }
             Global.Log("word.Length:" + word.Length);
-            Global.Log("w:" + ww);
+            Global.Log("w:" + totalWidth);
             // Starts at minus half the total width and moves by half widths, so each object is
             // placed at its centre. For example, widths 40 and 60 put the centres at -30 and +20.
-            float pos = -(ww/2);
+            float pos = -(totalWidth/2);
             for (int i = 0; i < ObjectList.Count; i++)
             {
                 // This indexes word by object number. With divide segments, the number of objects
@@ -3910,57 +3907,57 @@ public class study : MonoBehaviour
 
         for (int i = 0; i < di.Divide.Length; i++)
         {
-            int yyy = 0;
-            int yyy1 = 0;
-            Text aaa = null;
+            int isSingleLine = 0;
+            int isDoubleLine = 0;
+            Text charText = null;
             foreach (int j in di.SingleLine)
             {
                 if (j == i)
                 {
-                    yyy = 1;
+                    isSingleLine = 1;
                 }
             }
             foreach (int j in di.DoubleLine)
             {
                 if (j == i)
                 {
-                    yyy1 = 1;
+                    isDoubleLine = 1;
                 }
             }
             if (i >= di.IpaStart && i <= di.IpaEnd)
             {
-                if (yyy == 1)
+                if (isSingleLine == 1)
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaCharSingleLine"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaCharSingleLine"));
                 }
-                else if (yyy1 == 1)
+                else if (isDoubleLine == 1)
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaCharDoubleLine"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaCharDoubleLine"));
                 }
                 else
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaChar"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaChar"));
                 }
             }
-            else if (yyy == 1)
+            else if (isSingleLine == 1)
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyCharSingleLine"));
+                charText = Instantiate(Resources.Load<Text>("StudyCharSingleLine"));
             }
-            else if (yyy1 == 1)
+            else if (isDoubleLine == 1)
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyCharDoubleLine"));
+                charText = Instantiate(Resources.Load<Text>("StudyCharDoubleLine"));
             }
             else
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyChar"));
+                charText = Instantiate(Resources.Load<Text>("StudyChar"));
             }
 
-            aaa.text = di.Divide[i].ToString();
+            charText.text = di.Divide[i].ToString();
             // The 2 units of padding keep neighbouring glyphs from touching.
-            float w = aaa.GetComponent<Text>().preferredWidth + 2;
-            aaa.GetComponent<RectTransform>().sizeDelta = new Vector2(w, 100);
-            aaa.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos, 0);
-            aaa.GetComponent<RectTransform>().SetParent(CObject.transform.GetComponent<RectTransform>(), false);
+            float w = charText.preferredWidth + 2;
+            charText.GetComponent<RectTransform>().sizeDelta = new Vector2(w, 100);
+            charText.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos, 0);
+            charText.GetComponent<RectTransform>().SetParent(CObject.transform.GetComponent<RectTransform>(), false);
             if (i == di.IpaStart)
             {
                 pos2 = pos;
@@ -3973,7 +3970,7 @@ public class study : MonoBehaviour
             Text ipa = Instantiate(Resources.Load<Text>("StudyIpa"));
 
             ipa.text = "/" + di.Ipa + "/";
-            float w = ipa.GetComponent<Text>().preferredWidth + 2;
+            float w = ipa.preferredWidth + 2;
             ipa.GetComponent<RectTransform>().sizeDelta = new Vector2(w, 100);
             ipa.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos2, BLANK_WIDTH);
             ipa.GetComponent<RectTransform>().SetParent(CObject.transform.GetComponent<RectTransform>(), false);
@@ -4034,7 +4031,7 @@ public class study : MonoBehaviour
         // Box 2 shows the word, with a letter animation when enabled and a split exists. Boxes 3,
         // 4 and 5 go straight to spelling, guessing and fill-in tests. Any other box falls through
         // to the animation.
-        if (Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX)
         {
             if (Global.User.EnableAnima == 0)
             {
@@ -4052,17 +4049,17 @@ public class study : MonoBehaviour
         }
         else
         {
-            if (Global.User.CurrentBoxId == 3)
+            if (Global.User.CurrentBoxId == Global.YELLOWBOX)
             {
                 StateSpell();
                 yield break;
             }
-            else if (Global.User.CurrentBoxId == 4)
+            else if (Global.User.CurrentBoxId == Global.GREENBOX)
             {
                 StateGuess();
                 yield break;
             }
-            else if (Global.User.CurrentBoxId == 5)
+            else if (Global.User.CurrentBoxId == Global.BLUEBOX)
             {
                 StateFill();
                 yield break;
@@ -4086,9 +4083,9 @@ public class study : MonoBehaviour
         }
 
         float pos = 0;
-        foreach (float i in WList)
+        foreach (float width in WList)
         {
-            pos += i;
+            pos += width;
         }
         pos = -(pos/2);
 
@@ -4161,56 +4158,56 @@ public class study : MonoBehaviour
 
         for (int i = 0; i < di.Divide.Length; i++)
         {
-            int yyy = 0;
-            int yyy1 = 0;
-            Text aaa = null;
+            int isSingleLine = 0;
+            int isDoubleLine = 0;
+            Text charText = null;
             foreach (int j in di.SingleLine)
             {
                 if (j == i)
                 {
-                    yyy = 1;
+                    isSingleLine = 1;
                 }
             }
             foreach (int j in di.DoubleLine)
             {
                 if (j == i)
                 {
-                    yyy1 = 1;
+                    isDoubleLine = 1;
                 }
             }
             //Ipa
             if (i >= di.IpaStart && i <= di.IpaEnd)
             {
-                if (yyy == 1)
+                if (isSingleLine == 1)
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaCharSingleLine"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaCharSingleLine"));
                 }
-                else if (yyy1 == 1)
+                else if (isDoubleLine == 1)
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaCharDoubleLine"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaCharDoubleLine"));
                 }
                 else
                 {
-                    aaa = Instantiate(Resources.Load<Text>("StudyIpaChar"));
+                    charText = Instantiate(Resources.Load<Text>("StudyIpaChar"));
                 }
             }
-            else if (yyy == 1)
+            else if (isSingleLine == 1)
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyCharSingleLine"));
+                charText = Instantiate(Resources.Load<Text>("StudyCharSingleLine"));
             }
-            else if (yyy1 == 1)
+            else if (isDoubleLine == 1)
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyCharDoubleLine"));
+                charText = Instantiate(Resources.Load<Text>("StudyCharDoubleLine"));
             }
             else
             {
-                aaa = Instantiate(Resources.Load<Text>("StudyChar"));
+                charText = Instantiate(Resources.Load<Text>("StudyChar"));
             }
-            aaa.text = di.Divide[i].ToString();
-            float w = aaa.GetComponent<Text>().preferredWidth + 2;
-            aaa.GetComponent<RectTransform>().sizeDelta = new Vector2(w, 100);
-            aaa.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos1, 0);
-            aaa.GetComponent<RectTransform>().SetParent(CObject.transform.GetComponent<RectTransform>(), false);
+            charText.text = di.Divide[i].ToString();
+            float w = charText.preferredWidth + 2;
+            charText.GetComponent<RectTransform>().sizeDelta = new Vector2(w, 100);
+            charText.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos1, 0);
+            charText.GetComponent<RectTransform>().SetParent(CObject.transform.GetComponent<RectTransform>(), false);
             pos1 += w;
         }
 
@@ -4262,22 +4259,22 @@ public class study : MonoBehaviour
     /// </summary>
     bool IsLetter(string input)
     {
-        string pattern1 = @"^[A-Za-z]+$";
-        Regex reg1 = new Regex(pattern1);
-        return reg1.IsMatch(input);
+        string pattern = @"^[A-Za-z]+$";
+        Regex regex = new Regex(pattern);
+        return regex.IsMatch(input);
     }
 
     /// <summary>
     /// Appends every position of the given character. The caller clears the list before the first
     /// sentence. If a sentence is skipped, the '[' and ']' lists stay empty for it.
     /// </summary>
-    void GetIndexOfSen(List<int> strSenLeftIndex, string strSen, char charBrack)
+    void GetIndexOfSen(List<int> indexes, string strSen, char bracket)
     {
         for (int i = 0; i < strSen.Length; i++)
         {
-            if (strSen[i] == charBrack)
+            if (strSen[i] == bracket)
             {
-                strSenLeftIndex.Add(i);
+                indexes.Add(i);
             }
         }
     }
