@@ -4,11 +4,11 @@ using UnityEngine;
 /// Scales the object up by 1.3 on mouse hover and restores the scale captured in Start on exit.
 /// </summary>
 public class data_mouseenter : MonoBehaviour {
-	private Vector3 oldVet;
+	private Vector3 oldScale;
 
 	// Use this for initialization
 	void Start () {
-		oldVet = transform.localScale;
+		oldScale = transform.localScale;
 	}
 	
 	// Update is called once per frame
@@ -17,10 +17,10 @@ public class data_mouseenter : MonoBehaviour {
 	}
 
 	void OnMouseEnter() {
-		transform.localScale = new Vector3 ( oldVet.x * 1.3f , oldVet.y * 1.3f , oldVet.z * 1.3f );
+		transform.localScale = new Vector3 ( oldScale.x * 1.3f , oldScale.y * 1.3f , oldScale.z * 1.3f );
 	}
 
 	void OnMouseExit() {
-		transform.localScale = new Vector3 ( oldVet.x, oldVet.y, oldVet.z );
+		transform.localScale = new Vector3 ( oldScale.x, oldScale.y, oldScale.z );
 	}
 }
